@@ -191,13 +191,12 @@ public class BeatController : MonoBehaviour
             return;
         }
 
-        // The timer is reset to one full interval rather than carrying over the overshoot, so each
-        // beat lands on a frame boundary.
+        // The overshoot is carried over to the next interval, so the beats keep time with the music.
         m_BeatTimer -= Time.deltaTime;
         if(m_BeatTimer <= 0)
         {
             OnBeat();
-            m_BeatTimer = m_SPB;
+            m_BeatTimer += m_SPB;
         }
 
         // A paused source has already returned above, so this only fires when the clip ends on its

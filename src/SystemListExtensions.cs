@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 // http://stackoverflow.com/questions/36239705/serialize-and-deserialize-json-and-json-array-in-unity
 
-public static class SystemListExtensions
+public static partial class SystemListExtensions
 {
 	public static string ToJson<T>(this List<T> list)
 	{

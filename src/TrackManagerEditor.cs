@@ -392,7 +392,7 @@ public class TrackNode : ScriptableObject
 
 
 // System lists resize.
-static public class SystemListExtensions
+static public partial class SystemListExtensions
 {
     /// <summary>
     /// Shrinking removes items from the end; growing adds copies of element, which is default(T)
