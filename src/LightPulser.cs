@@ -38,7 +38,9 @@ public class LightPulser : MonoBehaviour {
         m_Timer = m_Delay;
         m_Pulsing = true;
 	}
-    public void Pulse() { }
+    public void Pulse() {
+        Pulse(m_Scale, m_Speed, m_Delay);
+    }
     void Start () {
         
 	}

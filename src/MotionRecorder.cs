@@ -101,12 +101,10 @@ public class MotionRecorder : MonoBehaviour
     private void RecordStreakNote()
     {
         // With m_RecordRate at 0 every frame is a candidate; otherwise samples are throttled, e.g.
-        // a rate of 20 means at least 0.05 s of m_frametime between points.
-        if (m_RecordRate != 0)
+        // a rate of 0.05 means at least 0.05 s of m_frametime between points.
+        if (m_RecordRate != 0 && m_CurrentRecording.points.Count > 0)
         {
-            // Reads the last point, so the recording must already hold at least one point; an
-            // empty points list here throws.
-            if (m_frametime - m_CurrentRecording.points[m_CurrentRecording.points.Count - 1].frameTime < 1f / m_RecordRate)
+            if (m_frametime - m_CurrentRecording.points[m_CurrentRecording.points.Count - 1].frameTime < m_RecordRate)
             {
                 return;
             }
@@ -217,6 +215,18 @@ public class MotionRecorder : MonoBehaviour
 
     private void SaveAsset()
     {
+        string timeStamp = DateTime.Now.ToString(m_TimeFormatStr);
+        string recordingName = m_RecordingName;
+        if (m_TimestampType == TIMESTAMP_TYPE.PREFIX)
+        {
+            recordingName = timeStamp + recordingName;
+        }
+        else if (m_TimestampType == TIMESTAMP_TYPE.POSTFIX)
+        {
+            recordingName = recordingName + timeStamp;
+        }
+        m_CurrentRecording.recordingTimeStamp = timeStamp;
+        UnityEditor.AssetDatabase.CreateAsset(m_CurrentRecording, "Assets/Resources/" + m_ResourcesOutputFolder + "/" + recordingName + ".asset");
     }
 
     /// <summary>
@@ -241,6 +251,11 @@ public class MotionRecorder : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (Input.GetKeyDown(m_ToggleRecordPrimary) || Input.GetKeyDown(m_ToggleRecordSecondary))
+        {
+            m_IsRecording = !m_IsRecording;
+            m_OnToggleRecordEvent.Invoke(m_IsRecording);
+        }
         HandleInput();
         // The clock advances after input handling, so the first streak sample of a gesture has
         // frameTime 0.
