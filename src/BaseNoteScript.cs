@@ -277,12 +277,15 @@ public class BaseNoteScript : MonoBehaviour
         }
 
         // Factors are in beats and assume four beats per bar, so FOURTH_BAR is 16. Unlisted types,
-        // such as SECOND_BAR and the parent-relative ones, keep 1 and so return 0.
+        // such as the parent-relative ones, keep 1 and so return 0.
         int waitFactor = 1;
         switch (m_SyncType)
         {
             case SYNC_TYPE.EIGTH_BAR:
                 waitFactor = 32;
+                break;
+            case SYNC_TYPE.SECOND_BAR:
+                waitFactor = 8;
                 break;
             case SYNC_TYPE.FOURTH_BAR:
                 waitFactor = 16;
@@ -318,7 +321,7 @@ public class BaseNoteScript : MonoBehaviour
     }
 
     // Use this for initialization
-    void Start()
+    protected void Start()
     {
         interacted = false;
         changeState = false;
@@ -432,7 +435,7 @@ public class BaseNoteScript : MonoBehaviour
         PlayOnSpeaker(m_VocoloxClipsOnActivate);
     }
 
-    void OnDisable()
+    protected void OnDisable()
     {
         PlayOnSpeaker(m_VocoloxClipsOnDeactivate);
     }

@@ -71,13 +71,13 @@ public class ControllerLight : MonoBehaviour
 
         if(changeColor )
         {
-            // lerpColorTimer is used as the lerp fraction, so the colour reaches colorToChange
-            // once it hits 1, whatever maxLerpTimer is.
+            // lerpColorTimer is the lerp fraction, so the colour reaches colorToChange once it hits
+            // 1, after maxLerpTimer seconds.
             Color newColor = Color.Lerp(originalColor, colorToChange, lerpColorTimer);
             lightStick.material.SetColor("_Color", newColor);
             lightStick.material.SetColor("_EmissionColor", newColor * brightnessFactor);
             lerpColorTimer += colorValuePerFrame;
-            if(lerpColorTimer >= maxLerpTimer)
+            if(lerpColorTimer >= 1.0f)
             {
                 changeColor = false;
             }

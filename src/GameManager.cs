@@ -206,9 +206,8 @@ public class GameManager : MonoBehaviour
 				SwarmBehaviour sb = swarm[i];
 				Vector3 dir = ffDirection[i];
 
-				// t / 2f reaches the down speed after 2 seconds whatever downTime is, and Lerp
-				// clamps beyond that.
-				sb.transform.position += dir * Time.deltaTime * Mathf.Lerp(ffSpeed[i], m_FFDownTimeSpeed, t / 2f);
+				// The flies reach the down speed at the end of downTime.
+				sb.transform.position += dir * Time.deltaTime * Mathf.Lerp(ffSpeed[i], m_FFDownTimeSpeed, t / downTime);
 			}
 			yield return null;
 		}

@@ -103,7 +103,7 @@ public class NoteManagerScript : MonoBehaviour {
 			g.transform.position = m_MotionGraph.points[0].point;
 
 			/** Solution: Cache Pulse Nodes */
-			PulseNode pn = g.GetComponentInChildren<PulseNode>();
+			PulseNode pn = g.GetComponentInChildren<PulseNode>(true);
 			if (pn)
 				listOfPulses.Add(pn);
 			/***************************/

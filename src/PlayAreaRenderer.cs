@@ -141,8 +141,7 @@ public class PlayAreaRenderer : MonoBehaviour
         for (int i = 0; i < mPrecision; i++)
         {
             float circ = (i * Mathf.PI * 2.0f) / mPrecision;
-            // mRadius scales mHeight too, so the ring sits at height mHeight times mRadius.
-            Vector3 circPointPos = new Vector3(Mathf.Cos(circ), mHeight, Mathf.Sin(circ)) * mRadius;
+            Vector3 circPointPos = new Vector3(Mathf.Cos(circ) * mRadius, mHeight, Mathf.Sin(circ) * mRadius);
             mLineRenderer.SetPosition(i, circPointPos);
         }
         mLineRenderer.SetPosition(mPrecision, mLineRenderer.GetPosition(0));

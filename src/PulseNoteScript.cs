@@ -37,6 +37,7 @@ public class PulseNoteScript : BaseNoteScript
 	// Use this for initialization
 	void Start ()
 	{
+		base.Start();
 		BPMManager.Instance.RegisterOnBeatEvent(OnBeatSync);
 
 		child_node = GetComponentInChildren<PulseNode>();
@@ -84,6 +85,7 @@ public class PulseNoteScript : BaseNoteScript
 
 	void OnDisable()
 	{
+		base.OnDisable();
 		if (obj_collider)
 			obj_collider.enabled = true;
 	}

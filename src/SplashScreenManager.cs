@@ -76,8 +76,7 @@ public class SplashScreenManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Frame-driven lerp that never writes the exact end colour; the last frame lands just short of
-	/// endColor. A zero or negative duration skips the loop and changes nothing.
+	/// Frame-driven lerp that ends on endColor. A zero or negative duration sets endColor at once.
 	/// </summary>
 	IEnumerator LerpMaterialColorCoroutine(Material material, Color startColor, Color endColor, float duration) {
 		float progress = 0;
@@ -86,6 +85,7 @@ public class SplashScreenManager : MonoBehaviour {
 			progress += Time.deltaTime;
 			yield return null;
 		}
+		material.color = endColor;
 	}
 
 	// Updates tranparency values based on the progress of this coroutine.

@@ -108,14 +108,11 @@ public class StreakNode : MonoBehaviour {
 
         DistanceArray = new float[points.Length];
         float localdist = 0.0f;
-        // Needs at least one point; with one point index 0 is also the last and gets 1.0.
+        // Needs at least one point. Each entry is the path length up to its point.
         DistanceArray[0] = 0.0f;
-        DistanceArray[points.Length - 1] = 1.0f;
-        // Segment lengths are summed from points[i] to points[i+1] but stored at i, so entries run
-        // one segment ahead; the first segment is never counted.
-        for (int i = 1; i < points.Length - 1; i++)
+        for (int i = 1; i < points.Length; i++)
         {
-            Vector3 distance = points[i+1] - points[i];
+            Vector3 distance = points[i] - points[i-1];
             float distlen = distance.magnitude;
             localdist += distlen; 
             TotalDistance += distlen;
@@ -123,8 +120,7 @@ public class StreakNode : MonoBehaviour {
         }
 
 
-        // Normalises to 0..1 of TotalDistance; with fewer than three points TotalDistance stays 0
-        // and this divides by zero.
+        // Normalises to 0..1 of TotalDistance.
         for (int i = 1; i < DistanceArray.Length; i++)
         {
             DistanceArray[i] = DistanceArray[i] / TotalDistance;
@@ -297,6 +293,10 @@ public class StreakNode : MonoBehaviour {
     public void OnNotHover()
     {
         Debug.Log("not hover");
+        if (state != STATE.DED)
+        {
+            Streak.gameObject.SetActive(false);
+        }
         state = STATE.SPAWN;
 
         Gradient gradient = new Gradient();
@@ -308,12 +308,6 @@ public class StreakNode : MonoBehaviour {
         lineRenderer.colorGradient = gradient;
         
         ActivatedIndex = 0;
-        // State was just set to SPAWN, so this test always passes.
-        if (state != STATE.DED)
-        {
-            Streak.gameObject.SetActive(false);
-        }
-
     }
 
     public void OnActivate()

@@ -51,6 +51,7 @@ public class StreakNoteScript : BaseNoteScript
     private bool debugMode;
 
     void Start() {
+        base.Start();
         played = false;
         // This beat callback is registered with no matching removal in the code shown here.
         BPMManager.Instance.RegisterOnBeatEvent(OnBeatSync);
@@ -102,6 +103,7 @@ public class StreakNoteScript : BaseNoteScript
     }
     void OnDisable()
     {
+        base.OnDisable();
         ResetVariables();
     }
     // Update is called once per frame
@@ -140,7 +142,7 @@ public class StreakNoteScript : BaseNoteScript
         }
         switch (state)
         {
-            case NoteState.Unused:
+            case NoteState.Inactive:
                 {
                     NoteInactive();
                     break;

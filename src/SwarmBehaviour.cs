@@ -95,9 +95,8 @@ public class SwarmBehaviour : MonoBehaviour
                 updateCount++;
 
                 // Each member calls this once per frame, so with N members the averages are
-                // refreshed roughly once per frame rather than N times; if the member count
-                // changes mid-round the count may pass N and skip the reset.
-                if (updateCount == entities.Count)
+                // refreshed roughly once per frame rather than N times.
+                if (updateCount >= entities.Count)
                 {
                     RecalculateFlockValues();
 
@@ -260,7 +259,7 @@ public class SwarmBehaviour : MonoBehaviour
             c.a = m_MeshRenderer.material.color.a;
         }
 
-        m_MeshRenderer.material.SetColor("_MainTex", c);
+        m_MeshRenderer.material.SetColor("_Color", c);
         m_MeshRenderer.material.SetColor("_EmissionColor", c);
     }
 
@@ -521,9 +520,8 @@ public class SwarmBehaviour : MonoBehaviour
             if (dist <= m_AvoidanceRadius && dist != 0)
             {
                 avoidVec += displs.normalized;
-                // Evaluated left to right, this reduces to radius * force: each nearby controller
-                // adds that much to the final speed multiplier, regardless of distance.
-                avoidScale += m_AvoidanceRadius / dist * dist * m_AvoidanceForce;
+                // Each nearby controller adds more to the final speed multiplier the closer it is.
+                avoidScale += m_AvoidanceRadius / (dist * dist) * m_AvoidanceForce;
 
                 VRTK.VRTK_ControllerEvents evt = t.GetComponent<VRTK.VRTK_ControllerEvents>();
                 if(evt)
