@@ -9,7 +9,7 @@ using UnityEngine;
 public class SpeakerManager : MonoBehaviour
 {
     [Serializable]
-    private class Speaker
+    public class Speaker
     {
         public SpeakerEnumerationDefinition speaker;
         public AudioSource audioSource;
