@@ -13,6 +13,11 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
+        // Private as in Unity: clips come from Create (or assets), and List<AudioClip> gets no new().
+        private AudioClip()
+        {
+        }
+
         [SerializeField]
         private int m_Samples;
         [SerializeField]
