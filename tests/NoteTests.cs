@@ -139,4 +139,34 @@ public class NoteTests : GameSceneTest
         Assert.Equal(farewell.audioClip, Speaker(0).clip);
         Assert.True(Speaker(0).isPlaying);
     }
+
+    [Fact]
+    public void ParentRelativeSyncCountsFromTheParentsMoveAndInactiveNotesEndInactive()
+    {
+        Scene.Track.m_Nodes[1].m_SyncType = SYNC_TYPE.TWO_BARS_AFTER_PARENT;
+        Scene.Track.m_Nodes[1].m_InteractType = OnSuccess.Inactive;
+        Begin();
+        Tap(KeyCode.G);
+        UntilBeat(0);
+        Assert.Equal(0, Note(0).ActivatedBeatCount);
+        Tap(KeyCode.G);
+        Assert.Equal(NoteState.Inactive, State(Note(1)));
+        UntilBeat(7);
+        Assert.False(Note(2).gameObject.activeSelf);
+        UntilBeat(8);
+        Assert.True(Note(2).gameObject.activeSelf);
+        Assert.Equal(8, Note(1).ActivatedBeatCount);
+    }
+
+    [Fact]
+    public void SwarmSharesItselfOutOverTheActiveNotesWithTheRemainderOnTheLast()
+    {
+        Scene.Track.m_Nodes[0].AddActivate(Scene.Track.m_Nodes[2]);
+        Begin();
+        Tap(KeyCode.G);
+        UntilBeat(0);
+        List<SwarmBehaviour> flock = SwarmBehaviour.GetSwarmEntities("flock");
+        Assert.Equal(11, flock.Count);
+        Assert.Equal(new[] { 5, 6 }, new[] { Note(1), Note(2) }.Select(n => flock.Count(f => Get<Transform>(f, "m_AnchorTransform") == n.transform)));
+    }
 }
