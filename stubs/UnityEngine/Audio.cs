@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum FFTWindow
     {
-        Rectangular = 0,
         BlackmanHarris = 5
     }
 
@@ -44,11 +43,6 @@ namespace UnityEngine
         public float length
         {
             get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; }
-        }
-
-        public int samples
-        {
-            get { return m_Samples; }
         }
 
         public int channels
@@ -138,7 +132,6 @@ namespace UnityEngine
         public float time
         {
             get { return m_Time; }
-            set { m_Time = m_Clip == null ? 0f : value < 0f ? 0f : value > m_Clip.length ? m_Clip.length : value; }
         }
 
         // False while paused.

@@ -73,12 +73,10 @@ namespace UnityEngine
     public struct GradientColorKey
     {
         public Color color;
-        public float time;
 
         public GradientColorKey(Color col, float time)
         {
             color = col;
-            this.time = time;
         }
     }
 
@@ -86,12 +84,10 @@ namespace UnityEngine
     public struct GradientAlphaKey
     {
         public float alpha;
-        public float time;
 
         public GradientAlphaKey(float alpha, float time)
         {
             this.alpha = alpha;
-            this.time = time;
         }
     }
 
@@ -104,16 +100,6 @@ namespace UnityEngine
         internal GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         [SerializeField]
         internal GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        public GradientColorKey[] colorKeys
-        {
-            get { return (GradientColorKey[])m_ColorKeys.Clone(); }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
-        }
 
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {

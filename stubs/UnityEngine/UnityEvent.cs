@@ -41,11 +41,6 @@ namespace UnityEngine.Events
             m_Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_Calls.RemoveAll(c => c == call);
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> c in m_Calls.ToArray())
