@@ -73,10 +73,10 @@ public class ControllerLight : MonoBehaviour
         {
             // lerpColorTimer is the lerp fraction, so the colour reaches colorToChange once it hits
             // 1, after maxLerpTimer seconds.
+            lerpColorTimer += colorValuePerFrame;
             Color newColor = Color.Lerp(originalColor, colorToChange, lerpColorTimer);
             lightStick.material.SetColor("_Color", newColor);
             lightStick.material.SetColor("_EmissionColor", newColor * brightnessFactor);
-            lerpColorTimer += colorValuePerFrame;
             if(lerpColorTimer >= 1.0f)
             {
                 changeColor = false;

@@ -94,7 +94,7 @@ public class EffectsTests : SceneTest
         Seconds(0.25f);
         Assert.InRange(stick.color.b, 0.4f, 0.6f);
         Seconds(0.35f);
-        Near(light.colorToChange, stick.color, 0.04f);
+        Near(light.colorToChange, stick.color);
 
         light.gameObject.SendMessage("OnTriggerEnter", note.GetComponent<Collider>());
         Assert.True(note.GetComponent<PulseNoteScript>().GetInteracted());
@@ -123,7 +123,7 @@ public class EffectsTests : SceneTest
         Seconds(1f);
         Near(new Color(0.5f, 0f, 0.5f, 1f), stick.color, 0.02f);
         Seconds(1f);
-        Near(light.colorToChange, stick.color, 0.01f);
+        Near(light.colorToChange, stick.color);
         Tap(KeyCode.C);
         Assert.InRange(stick.color.a, 0f, 0.05f);
     }
