@@ -3,7 +3,6 @@ using UnityEngine;
 /// <summary>
 /// The sound of a piano key. Keys sort by the asset's name.
 /// </summary>
-[CreateAssetMenu(menuName = "FenteRix/Music/Key Audio")]
 public class KeyAudioDefinition : ScriptableObject
 {
     public AudioClip onPressClip;
