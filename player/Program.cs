@@ -83,6 +83,10 @@ public class GameScene
 
         s.Left = Controller("LeftController", root, new Vector3(-0.3f, 1.2f, 0.3f));
         s.Right = Controller("RightController", root, new Vector3(0.3f, 1.2f, 0.3f));
+        GameObject debugging = Make("Debugging", root, typeof(DebuggingManager));
+        GameObject text = Make("DebugText", debugging, typeof(TextMesh));
+        text.SetActive(false);
+        Set(debugging.GetComponent<DebuggingManager>(), "m_DebugOutputText", text.GetComponent<TextMesh>(), "m_LeftController", s.Left, "m_RightController", s.Right);
         Transform head = Make("Head", root).transform;
         head.position = new Vector3(0, 1.7f, 0);
         Transform anchor = Make("FlockAnchor", root).transform;
@@ -210,10 +214,12 @@ public class GameScene
     private static VRTK_ControllerEvents Controller(string name, GameObject root, Vector3 position)
     {
         GameObject controller = Make(name, root, typeof(VRTK_ControllerEvents));
-        controller.transform.position = position;
         GameObject light = Make("ControllerLight", controller, typeof(ControllerLight), typeof(SphereCollider));
         Set(light.GetComponent<ControllerLight>(), "lightStick", Screen("LightStick", light), "torusTipObject", Make("TorusTip", light).transform,
-            "torusPosition", Make("TorusPosition", light).transform, "lerpColorTimer", 0.5f, "alphaTimer", 0.5f, "brightnessFactor", 1f);
+            "torusPosition", Make("TorusPosition", light).transform, "lerpColorTimer", 0.5f, "alphaTimer", 0.5f, "brightnessFactor", 1f,
+            "scaleFactor", 2f, "colorToChange", new Color(0.2f, 0.6f, 1f));
+        // Placed after its children are made, which keep their world position when parented.
+        controller.transform.position = position;
         return controller.GetComponent<VRTK_ControllerEvents>();
     }
 
@@ -221,7 +227,7 @@ public class GameScene
     {
         GameObject fly = Make(name, parent, typeof(SwarmBehaviour));
         Set(fly.GetComponent<ClusterID>(), "id", "flock");
-        Set(fly.GetComponent<MeshRenderer>(), "m_Material", new Material());
+        Set(fly.GetComponent<MeshRenderer>(), "m_Material", White());
         Set(fly.GetComponent<SwarmBehaviour>(), "m_AnchorTransform", anchor, "m_WanderMinTimer", 0.5f, "m_WanderMaxTimer", 1f);
         return fly;
     }
@@ -229,9 +235,14 @@ public class GameScene
     private static MeshRenderer Screen(string name, GameObject parent)
     {
         MeshRenderer screen = Make(name, parent, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+        return Set(screen, "m_Material", White());
+    }
+
+    private static Material White()
+    {
         var material = new Material();
         material.color = Color.white;
-        return Set(screen, "m_Material", material);
+        return material;
     }
 
     private static AtmosphereManager.NoteKeyFrame KeyFrame(string tag, Color mood, Color note)

@@ -46,7 +46,6 @@ public class NoteTests : GameSceneTest
     public void PulseNoteCompletedByHoldingTheTriggerInsideGrowsTheTipMeanwhile()
     {
         ControllerLight light = Scene.Right.GetComponentInChildren<ControllerLight>(true);
-        Set(light, "scaleFactor", 2f);
         Begin();
         BaseNoteScript note = Note(0);
         Collider tipCollider = light.GetComponent<Collider>(), noteCollider = note.GetComponent<Collider>();
