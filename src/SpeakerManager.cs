@@ -63,7 +63,7 @@ public class SpeakerManager : MonoBehaviour
         List<AudioSource> sources = new List<AudioSource>();
         foreach (KeyValuePair<AudioSource, BaseNoteScript> pair in m_SourceNotes)
         {
-            if (pair.Value == note)
+            if (pair.Value == note && pair.Key.isPlaying)
             {
                 sources.Add(pair.Key);
             }

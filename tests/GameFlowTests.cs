@@ -220,10 +220,14 @@ public class GameFlowTests : GameSceneTest
     [Fact]
     public void CreditsFadeInAndOutOnceTheEndingNotesAudioIsOver()
     {
-        Scene.Track.m_Nodes[0].m_Tag = "end";
-        Clip(0, Complete).audioClip = Tone(330f, 3f);
-        Scene.Track.m_Nodes[1].m_vocoloxClips[(int)Activate].vList.Clear();
+        Scene.Track.m_Nodes[1].m_Tag = "end";
+        Clip(1, Complete).audioClip = Tone(330f, 3f);
+        Scene.Track.m_Nodes[2].m_vocoloxClips[(int)Activate].vList.Clear();
         Begin();
+        Tap(KeyCode.G);
+        // The ending note's activate clip is over on Speaker0 when its completion clip plays on Speaker1.
+        Seconds(0.6f);
+        Assert.False(Speaker(0).isPlaying);
         Tap(KeyCode.G);
         // 3 s of audio, 1 s of warm-up, 3 s of fade in, 5 s of stay, 3 s of fade out.
         Seconds(3.5f);
