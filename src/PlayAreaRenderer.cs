@@ -72,10 +72,10 @@ public class PlayAreaRenderer : MonoBehaviour
         if (mBottomLightCount > 0)
         {
             float factor = 360.0f / mBottomLightCount;
-            // The angle advances by 360 divided by the count, so non-integer counts still end
-            // below 360.
-            for (float angle = 0; angle < 360.0f;)
+            // A count of N gives N lights, 360 / N degrees apart; a non-integer count rounds up.
+            for (int i = 0; i < mBottomLightCount; i++)
             {
+                float angle = i * factor;
                 LightMov mLight = new LightMov();
                 mLight.mObject = Instantiate(mVolumetricLightPrefab);
                 float rad = Mathf.Deg2Rad * angle;
@@ -86,16 +86,15 @@ public class PlayAreaRenderer : MonoBehaviour
                 mLight.mObject.transform.LookAt(mLight.mPosition);
                 mLight.Init();
                 BottomVolumetricLights.Add(mLight);
-
-                angle += factor;
             }
         }
 
         if (mTopLightCount > 0)
         {
             float factor = 360.0f / mTopLightCount;
-            for (float angle = 0; angle < 360.0f;)
+            for (int i = 0; i < mTopLightCount; i++)
             {
+                float angle = i * factor;
                 LightMov mLight = new LightMov();
                 mLight.mObject = Instantiate(mVolumetricLightPrefab);
                 float rad = Mathf.Deg2Rad * angle;
@@ -107,8 +106,6 @@ public class PlayAreaRenderer : MonoBehaviour
                 mLight.mObject.transform.LookAt(mLight.mPosition);
                 mLight.Init();
                 TopVolumetricLights.Add(mLight);
-
-                angle += factor;
             }
         }
     }

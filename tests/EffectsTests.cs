@@ -232,8 +232,8 @@ public class EffectsTests : SceneTest
     public void PlayAreaRingAndVolumetricLights()
     {
         var light = Make("Volumetric", Prefabs, typeof(Light));
-        var area = Set(Add<PlayAreaRenderer>("PlayArea"), "mPrecision", 8, "mRadius", 2f, "mHeight", 0.5f, "mBottomLightCount", 4f,
-            "mBottomLightRadius", 3f, "mTopLightCount", 2f, "mTopLightsHeight", 3f, "mTopLightRadius", 1f, "mVolumetricLightPrefab", light);
+        var area = Set(Add<PlayAreaRenderer>("PlayArea"), "mPrecision", 8, "mRadius", 2f, "mHeight", 0.5f, "mBottomLightCount", 7f,
+            "mBottomLightRadius", 3f, "mTopLightCount", 34f, "mTopLightsHeight", 3f, "mTopLightRadius", 1f, "mVolumetricLightPrefab", light);
         var ring = area.gameObject.AddComponent<LineRenderer>();
         Play();
         Frames(1);
@@ -247,10 +247,12 @@ public class EffectsTests : SceneTest
 
         var bottom = Get<List<PlayAreaRenderer.LightMov>>(area, "BottomVolumetricLights");
         var top = Get<List<PlayAreaRenderer.LightMov>>(area, "TopVolumetricLights");
-        Assert.Equal(4, bottom.Count);
-        Assert.Equal(2, top.Count);
-        Near(new Vector3(0f, 0f, 3f), bottom[1].mObject.transform.position);
-        Near(new Vector3(-1f, 3f, 0f), top[1].mObject.transform.position);
+        // Counts whose summed angle steps land just under 360 degrees
+        Assert.Equal(7, bottom.Count);
+        Assert.Equal(34, top.Count);
+        float step = 2f * Mathf.PI / 7f;
+        Near(new Vector3(Mathf.Cos(step) * 3f, 0f, Mathf.Sin(step) * 3f), bottom[1].mObject.transform.position);
+        Near(new Vector3(-1f, 3f, 0f), top[17].mObject.transform.position);
         var lights = new List<Light>();
         bottom.ForEach(l => lights.Add(l.mObject.GetComponent<Light>()));
         top.ForEach(l => lights.Add(l.mObject.GetComponent<Light>()));
@@ -266,7 +268,7 @@ public class EffectsTests : SceneTest
         area.SetLightsStatic();
         Frames(30);
         Near(new Vector3(1f, 0f, 0f), bottom[0].mObject.transform.forward);
-        Near(new Vector3(1f, -3.5f, 0f).normalized, top[1].mObject.transform.forward);
+        Near(new Vector3(1f, -3.5f, 0f).normalized, top[17].mObject.transform.forward);
         area.SetLightsMoving();
         Frames(30);
         Assert.True(Vector3.Distance(new Vector3(1f, 0f, 0f), bottom[0].mObject.transform.forward) > 1e-3f);
