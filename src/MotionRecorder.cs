@@ -152,6 +152,10 @@ public class MotionRecorder : MonoBehaviour
         if (m_LeftController.GetTriggerAxis() > 0.5 && m_RightController.GetTriggerAxis() > 0.5)
         {
             Clear();
+            if (m_recordingpulsenote)
+            {
+                Destroy(CurrentPulseNote);
+            }
             m_recordingpulsenote = false;
             m_recordingstreanote = false;
             return;

@@ -126,10 +126,14 @@ public class RecorderTests : SceneTest, IDisposable
         Assert.True(File.Exists("Assets/Resources/recordings/motion_graph_.asset"));
         Assert.True(ghost && line);
 
+        // A hand squeezes one trigger a frame before the other: the pulse gesture it starts goes too.
         m_Left.triggerAxis = 1f;
+        Frames(1);
+        GameObject started = Get<GameObject>(recorder, "CurrentPulseNote");
         m_Right.triggerAxis = 1f;
         Frames(1);
 
+        Assert.False(started);
         Assert.False(ghost);
         Assert.False(line);
         Assert.Empty(Get<List<GameObject>>(recorder, "CreatedPulseNotes"));
