@@ -11,13 +11,18 @@ public class SpectrumTests : SceneTest
         return source;
     }
 
+    private static float Height(SpectrumVisualizer visualizer, int band)
+    {
+        LineRenderer line = visualizer.transform.GetChild(band).GetComponent<LineRenderer>();
+        return line.GetPosition(0).y - line.GetPosition(1).y;
+    }
+
     private static float TallestBand(SpectrumVisualizer visualizer)
     {
         float tallest = 0f;
-        foreach (Transform band in visualizer.transform)
+        for (int i = 0; i < visualizer.transform.childCount; i++)
         {
-            LineRenderer line = band.GetComponent<LineRenderer>();
-            tallest = Mathf.Max(tallest, line.GetPosition(0).y - line.GetPosition(1).y);
+            tallest = Mathf.Max(tallest, Height(visualizer, i));
         }
         return tallest;
     }
@@ -30,7 +35,7 @@ public class SpectrumTests : SceneTest
         SpectrumVisualizer visualizer = Set(Add<SpectrumVisualizer>("Bands"), "m_VisualBandPrefab", band);
         Set(Add<SpectrumManager>("Spectrum"), "m_SpectrumVisualizer", visualizer);
         // Registered in this order, so the silent source is summed after the tone.
-        AudioSource tone = Source("Tone", Tone(250f, 1f));
+        AudioSource tone = Source("Tone", Tone(750f, 1f));
         AudioSource silence = Source("Silence", AudioClip.Create("silence", 8000, 1, 8000, false));
         Play();
         tone.Play();
@@ -38,6 +43,8 @@ public class SpectrumTests : SceneTest
         Seconds(3f);
         Assert.Equal(12, visualizer.transform.childCount);
         Assert.True(TallestBand(visualizer) > 1f);
+        // Read at the output rate of 48 kHz, 750 Hz is bin 2 of 64 bins of 375 Hz, whatever the clip's rate.
+        Assert.Equal(TallestBand(visualizer), Height(visualizer, 2));
         // The tone plays on: only Remove can take it out of the sum.
         Object.Destroy(tone.GetComponent<SpectrumAnalyzer>());
         Seconds(5f);

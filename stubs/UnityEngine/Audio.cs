@@ -220,8 +220,14 @@ namespace UnityEngine
             }
         }
 
+        // Unity mixes every clip at the output rate (AudioSettings.outputSampleRate, 48000 Hz by
+        // default), and its spectrum is taken there.
+        private const int OutputSampleRate = 48000;
+
         // The magnitudes of the spectrum of the 2 * samples.Length samples of the channel around
-        // the play position, windowed, each divided by the window length; zeros when not playing.
+        // the play position, read at the output rate (so bin k is centred on
+        // k * 24000 / samples.Length Hz), windowed, each divided by the window length; zeros when
+        // not playing.
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
         {
             int half = samples.Length;
@@ -237,7 +243,10 @@ namespace UnityEngine
             }
             int n = 2 * half;
             double[] re = new double[n], im = new double[n];
-            int start = (int)(m_Time * m_Clip.frequency) - half;
+            // Clip samples per output sample; the clip is read between its samples by linear
+            // interpolation.
+            double step = (double)m_Clip.frequency / OutputSampleRate;
+            double start = m_Time * m_Clip.frequency - half * step;
             for (int i = 0; i < n; i++)
             {
                 double w = 1.0;
@@ -246,7 +255,10 @@ namespace UnityEngine
                     double a = 2.0 * System.Math.PI * i / (n - 1);
                     w = 0.35875 - 0.48829 * System.Math.Cos(a) + 0.14128 * System.Math.Cos(2 * a) - 0.01168 * System.Math.Cos(3 * a);
                 }
-                re[i] = m_Clip.Sample(start + i, channel, m_Loop) * m_Volume * w;
+                double at = start + i * step;
+                int index = (int)System.Math.Floor(at);
+                double sample = m_Clip.Sample(index, channel, m_Loop) * (index + 1 - at) + m_Clip.Sample(index + 1, channel, m_Loop) * (at - index);
+                re[i] = sample * m_Volume * w;
             }
             Fft(re, im);
             for (int k = 0; k < half; k++)
