@@ -51,10 +51,7 @@ public class SpeakerManager : MonoBehaviour
     {
         foreach (AudioSource source in GetNotesAudioSources(note))
         {
-            if (source.isPlaying)
-            {
-                source.Stop();
-            }
+            source.Stop();
         }
     }
 
