@@ -644,6 +644,9 @@ public class BaseNoteScript : MonoBehaviour
         // The move happens once per progression because the flag is cleared right after it.
         if(m_MovedNextNotes && IsOnSync(m_SyncType))
         {
+            // Recorded before the move, so notes just activated measure their parent-relative
+            // syncs, their activate clips' included, from this beat.
+            m_ActivatedBeatCount = BPMManager.Instance.CurrentBeat;
             MoveToNextNotes();
             if (AtmosphereManager.instance)
             {
@@ -653,10 +656,6 @@ public class BaseNoteScript : MonoBehaviour
             m_MovedNextNotes = false;
 
             SwarmManager.instance.TryBreakSwarm(m_AtmosTag);
-
-            // Recorded after the move, so notes just activated measure their parent-relative syncs
-            // from this beat.
-            m_ActivatedBeatCount = BPMManager.Instance.CurrentBeat;
         }
 
         // Waiting clips are checked on every call, even when no move is pending.

@@ -92,7 +92,7 @@ public class PulseNoteScript : BaseNoteScript
 
 	void OnTriggerEnter(Collider other)
 	{	
-		if (other.GetComponent<ControllerLight>())
+		if (other.GetComponent<ControllerLight>() && state == NoteState.Active)
 		{
 			state = NoteState.Hovered;
 
@@ -106,7 +106,7 @@ public class PulseNoteScript : BaseNoteScript
 
 	void OnTriggerStay(Collider other)
 	{
-		if (other.GetComponent<ControllerLight>())
+		if (other.GetComponent<ControllerLight>() && state != NoteState.Inactive)
 		{
 			if (other.transform.parent.GetComponent<VRTK_ControllerEvents>())
 			{

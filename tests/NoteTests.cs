@@ -67,6 +67,25 @@ public class NoteTests : GameSceneTest
         Assert.True(Scene.Beat.GetComponent<AudioSource>().isPlaying);
     }
 
+    [Fact]
+    public void InactivePulseNoteIsNeitherHoveredNorCompletedByTheControllerLight()
+    {
+        Scene.Track.m_Nodes[0].m_InteractType = OnSuccess.Inactive;
+        Begin();
+        BaseNoteScript note = Note(0);
+        Tap(KeyCode.G);
+        Collider tip = Scene.Right.GetComponentInChildren<ControllerLight>().GetComponent<Collider>();
+        note.gameObject.SendMessage("OnTriggerEnter", tip);
+        Assert.Equal(NoteState.Inactive, State(note));
+        Scene.Right.triggerClicked = true;
+        note.gameObject.SendMessage("OnTriggerStay", tip);
+        note.gameObject.SendMessage("OnTriggerExit", tip);
+        Frames(1);
+        Assert.Equal(NoteState.Inactive, State(note));
+        // Only the G press spawned fireflies: six of the flock and five of the note.
+        Assert.Equal(11, SwarmBehaviour.GetSwarmEntities("flock").Count);
+    }
+
     private static MotionGraphDefinition Path(params Vector3[] points)
     {
         MotionGraphDefinition graph = ScriptableObject.CreateInstance<MotionGraphDefinition>();
@@ -144,6 +163,7 @@ public class NoteTests : GameSceneTest
     {
         Scene.Track.m_Nodes[1].m_SyncType = SYNC_TYPE.TWO_BARS_AFTER_PARENT;
         Scene.Track.m_Nodes[1].m_InteractType = OnSuccess.Inactive;
+        Clip(2, TrackNode.NodeAudioType.ACTIVATE).synchType = SYNC_TYPE.TWO_BARS_AFTER_PARENT;
         Begin();
         Tap(KeyCode.G);
         UntilBeat(0);
@@ -155,6 +175,10 @@ public class NoteTests : GameSceneTest
         UntilBeat(8);
         Assert.True(Note(2).gameObject.activeSelf);
         Assert.Equal(8, Note(1).ActivatedBeatCount);
+        // The third note's activate clip counts two bars from its parent's move on beat 8.
+        Assert.NotEqual(Clip(2, TrackNode.NodeAudioType.ACTIVATE).audioClip, Speaker(1).clip);
+        UntilBeat(16);
+        Assert.Equal(Clip(2, TrackNode.NodeAudioType.ACTIVATE).audioClip, Speaker(1).clip);
     }
 
     [Fact]
