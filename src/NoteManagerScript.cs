@@ -78,7 +78,7 @@ public class NoteManagerScript : MonoBehaviour {
 	private void SpawnNote(MotionGraphDefinition m_MotionGraph, TrackNode node)
 	{
 		// A placeholder is still added so the list indices stay aligned with node ids.
-		if (m_MotionGraph == null)
+		if (m_MotionGraph == null || (!m_MotionGraph.IsPulseNote() && !m_MotionGraph.IsStreakNote()))
 		{
 			Debug.LogError("Missing motion graph for node: " + node.name + ", spawning null Note");
 			GameObject g = GameObject.Instantiate(pulseNotePrefab);

@@ -86,8 +86,10 @@ public class GameFlowTests : GameSceneTest
     {
         TrackNode node = Scene.Track.m_Nodes[1];
         Scene.Track.m_Nodes[2].m_MotionGraph = null;
+        Scene.Track.m_Nodes[3].m_MotionGraph.points.Clear();
         string log = Logged(Begin);
         Assert.Contains("Missing motion graph for node: Note2", log);
+        Assert.Equal(new[] { "NULL NOTE", "Note4" }, new[] { Note(3).name, Note(4).name });
         Assert.Equal(new[] { true, false, false, false, false }, Enumerable.Range(0, 5).Select(i => Note(i).gameObject.activeSelf));
         BaseNoteScript first = Note(0), streak = Note(1), placeholder = Note(2);
         Assert.IsType<PulseNoteScript>(first);
