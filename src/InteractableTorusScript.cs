@@ -76,7 +76,7 @@ public class InteractableTorusScript : MonoBehaviour {
     {
         // Only the ring that set the current progress undoes it on exit. Progress resets to 1 and
         // every ring can be triggered again.
-        if (cont_parent.currentTorusToScale == scaleValue + 1 && cont_parent.controller != null)
+        if (cont_parent != null && other.gameObject.GetComponent<ControllerLight>() != null && cont_parent.currentTorusToScale == scaleValue + 1 && cont_parent.controller != null)
         {
             // Turn off controller light:
             cont_parent.controller.SetTipInActivated();

@@ -285,8 +285,8 @@ public class PulseNode : MonoBehaviour
         Vector3 newScale = new Vector3( EndSize, EndSize, EndSize );
         Vector3 oldScale = new Vector3( originalSize, originalSize, originalSize);
 
-        yield return StartCoroutine( LerpScaleCR( oldScale, newScale, objects ) );
-        yield return StartCoroutine( LerpScaleCR( newScale, oldScale, objects ) );
+        yield return LerpScaleCR( oldScale, newScale, objects );
+        yield return LerpScaleCR( newScale, oldScale, objects );
         yield return null;
     }
 

@@ -191,7 +191,7 @@ public class StreakNode : MonoBehaviour {
             // must rise in time order.
             gradient.SetKeys(
             new GradientColorKey[] { new GradientColorKey(new Color(255, 255, 255, 0.1f), 0.0f), new GradientColorKey(new Color(255, 255, 255, 1.0f), fader_active),
-                                     new GradientColorKey(new Color(22, 22, 22, 0.1f), fader_next), new GradientColorKey(new Color(22, 22, 22, 0.1f), 1.0f) },
+                                     new GradientColorKey(new Color(22 / 255f, 22 / 255f, 22 / 255f, 0.1f), fader_next), new GradientColorKey(new Color(22 / 255f, 22 / 255f, 22 / 255f, 0.1f), 1.0f) },
             new GradientAlphaKey[] { new GradientAlphaKey(1.0f, 0.0f), new GradientAlphaKey(1.0f, fader_active),
                                      new GradientAlphaKey(0.1f, fader_next), new GradientAlphaKey(0.1f, 1.0f) }
             );
@@ -214,9 +214,8 @@ public class StreakNode : MonoBehaviour {
 
     public void OnSpawn()
     {
-        // Color components run 0..1, so 22 clamps to full brightness.
-        lineRenderer.endColor = new Color(22, 22, 22, 0.1f);
-        lineRenderer.startColor = new Color(22, 22, 22, 0.1f);
+        lineRenderer.endColor = new Color(22 / 255f, 22 / 255f, 22 / 255f, 0.1f);
+        lineRenderer.startColor = new Color(22 / 255f, 22 / 255f, 22 / 255f, 0.1f);
         state = STATE.SPAWN;
         WindZone.SetActive(true);
 
@@ -293,6 +292,10 @@ public class StreakNode : MonoBehaviour {
     public void OnNotHover()
     {
         Debug.Log("not hover");
+        if (m_ActivatedCR != null)
+        {
+            StopCoroutine(m_ActivatedCR);
+        }
         if (state != STATE.DED)
         {
             Streak.gameObject.SetActive(false);
@@ -302,7 +305,7 @@ public class StreakNode : MonoBehaviour {
         Gradient gradient = new Gradient();
 
         gradient.SetKeys(
-            new GradientColorKey[] { new GradientColorKey(new Color(22, 22, 22, 0.1f), 0.1f), new GradientColorKey(new Color(22, 22, 22, 0.1f), 0.1f) },
+            new GradientColorKey[] { new GradientColorKey(new Color(22 / 255f, 22 / 255f, 22 / 255f, 0.1f), 0.1f), new GradientColorKey(new Color(22 / 255f, 22 / 255f, 22 / 255f, 0.1f), 0.1f) },
             new GradientAlphaKey[] { new GradientAlphaKey(0.1f, 0.0f),new GradientAlphaKey(0.10f, 1.0f) }
             );
         lineRenderer.colorGradient = gradient;

@@ -354,7 +354,7 @@ public class TrackNode : ScriptableObject
             m_SourcePlayer.Stop();
     }
     // Method: Play Track.
-    public void PlayTrack(int sampleBPM = 0)
+    public void PlayTrack(int sampleBPM = 120)
     {
         if (playSong == false)
         {
@@ -372,8 +372,6 @@ public class TrackNode : ScriptableObject
         }
         if (childReady == false) { 
             timer += 0.016666668f;
-            // If sampleBPM is 0, this divides by zero and predictTime becomes infinite, so the
-            // children never become ready.
             float predictTime = m_beatDuration / (float)(sampleBPM / 60.0f);
             if (timer >= predictTime)
             {
