@@ -61,7 +61,7 @@ public class SoloModeManager : MonoBehaviour
 		Array.Sort(m_Keys, delegate(Key lhs, Key rhs)
 		{
 			if (lhs == null || lhs.m_Audio == null)
-				return 1;
+				return (rhs == null || rhs.m_Audio == null) ? 0 : 1;
 			if (rhs == null || rhs.m_Audio == null)
 				return -1;
 			return lhs.m_Audio.name.CompareTo(rhs.m_Audio.name);
@@ -99,7 +99,8 @@ public class SoloModeManager : MonoBehaviour
 		// Extra clips or extra keys are ignored.
 		int numKeys = Mathf.Min(newset.clips.Length, m_KeyObjects.Count);
 		for (int i = 0; i < numKeys; ++i)
-			m_KeyObjects[i].soloModeKey.key.m_Audio.onPressClip = newset.clips[i];
+			if (m_KeyObjects[i].soloModeKey.key.m_Audio != null)
+				m_KeyObjects[i].soloModeKey.key.m_Audio.onPressClip = newset.clips[i];
 	}
 	
 	// Update is called once per frame
@@ -138,7 +139,7 @@ public class SoloModeManager : MonoBehaviour
 	public void StartSoloSet()
 	{
 		// Does nothing if already running; a set restarts from the first entry each time.
-		if(gameObject.activeSelf)
+		if(gameObject.activeSelf && m_SoloSetCR != null)
 		{
 			return;
 		}
@@ -166,8 +167,8 @@ public class SoloModeManager : MonoBehaviour
 
 	private IEnumerator SoloSetCoroutine()
 	{
-		// Cycles through the sets forever; an empty array would spin without yielding.
-		while(true)
+		// Cycles through the sets forever; with no sets it ends at once.
+		while(m_PianoKeySets.Length > 0)
 		{
 			foreach(var set in m_PianoKeySets)
 			{

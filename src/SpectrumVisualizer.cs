@@ -38,10 +38,10 @@ public class SpectrumVisualizer : MonoBehaviour
             Vector3 pos = new Vector3(Mathf.Cos(theta), 0.0f, Mathf.Sin(theta)) * m_Radius;
 
             var spawnedObject = GameObject.Instantiate(m_VisualBandPrefab, transform);
-            spawnedObject.transform.position = pos;
+            spawnedObject.transform.position = transform.position + pos;
             // These two lines orient the band's yaw.
-            spawnedObject.transform.LookAt(new Vector3(0, 0, 0));
-            // LookAt points the band at the world origin, and the half turn makes it face outward
+            spawnedObject.transform.LookAt(transform.position);
+            // LookAt points the band at this object, and the half turn makes it face outward
             // instead.
             spawnedObject.transform.Rotate(new Vector3(0, 1, 0), 180.0f);
         }

@@ -293,7 +293,7 @@ public class SwarmBehaviour : MonoBehaviour
 
     void Update()
     {
-        if(m_SnapWhenFar)
+        if(m_SnapWhenFar && m_AnchorTransform)
         {
             TrySnap();
         }
@@ -420,7 +420,7 @@ public class SwarmBehaviour : MonoBehaviour
                 continue;
             }
 
-            if (!sb.isActiveAndEnabled)
+            if (!sb || !sb.isActiveAndEnabled)
                 continue;
 
             float dist = Vector3.Distance(own_position, sb.transform.position);

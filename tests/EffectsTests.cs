@@ -349,4 +349,32 @@ public class EffectsTests : SceneTest
         fly.SetColor(new Color(0f, 1f, 0f, 0.5f), false);
         Near(new Color(0f, 1f, 0f, 0.5f), material.color);
     }
+
+    [Fact]
+    public void SwarmWithoutAnAnchorMovesWhileSnapIsOn()
+    {
+        SwarmBehaviour a = Fly("flies", Vector3.zero);
+        Fly("flies", new Vector3(4f, 0f, 0f));
+        Set(a, "m_SnapWhenFar", true);
+        Play();
+        Seconds(1f);
+
+        Assert.InRange(a.transform.position.x, 0.5f, 1.5f);
+    }
+
+    [Fact]
+    public void SwarmIgnoresANeighbourDestroyedBeforeTheShuffle()
+    {
+        SwarmBehaviour a = Fly("flies", Vector3.zero), b = Fly("flies", new Vector3(0.5f, 0f, 0f));
+        Set(a, "m_EnableRandomNeighbours", true, "m_Seperation", 1f, "m_Cohesion", 0f);
+        Play();
+        Frames(1);
+        UnityEngine.Object.Destroy(b.gameObject);
+        Frames(1);
+
+        // b is still in a's neighbour list, but no longer pushes a away
+        Vector3 before = a.transform.position;
+        Frames(10);
+        Near(before, a.transform.position);
+    }
 }

@@ -105,4 +105,37 @@ public class KeyTests : SceneTest
         Assert.Same(first[0], a.m_Audio.onPressClip);
         Assert.False(solo.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void SoloModeEnabledOnStartCyclesItsSetsAndSkipsKeysWithoutAudio()
+    {
+        BPMManager clock = Set(Add<BPMManager>("Beat"), "m_Track", Tone(220f, 30f, 1000));
+        Key a = NewKey("A", KeyCode.A, null);
+        AudioClip[] first = { Tone(440f, 1f), Tone(523f, 1f) }, second = { Tone(494f, 1f) };
+        SoloModeManager solo = Set(Add<SoloModeManager>("Solo"), "m_OnStartEnabledManager", true,
+            "m_KeyObjectPrefab", Make("Key", Prefabs, typeof(SoloModeKey)), "m_Keys", new[] { new Key(), a },
+            "m_PianoKeySets", new[] { new SoloModeManager.PianokeySet { clips = first, beatDuration = 1 }, new SoloModeManager.PianokeySet { clips = second, beatDuration = 1 } });
+        Play();
+        clock.StartTrack();
+        UntilBeat(clock, 0);
+        Assert.True(solo.gameObject.activeSelf);
+
+        solo.StartSoloSet();
+        Assert.Same(first[0], a.m_Audio.onPressClip);
+        UntilBeat(clock, 1);
+        Assert.Same(second[0], a.m_Audio.onPressClip);
+    }
+
+    [Fact]
+    public void SoloModeWithoutSetsStartsWithoutFreezing()
+    {
+        SoloModeManager solo = Set(Add<SoloModeManager>("Solo"), "m_KeyObjectPrefab", Make("Key", Prefabs, typeof(SoloModeKey)));
+        Play();
+        Frames(1);
+
+        var start = new System.Threading.Thread(solo.StartSoloSet) { IsBackground = true };
+        start.Start();
+        Assert.True(start.Join(5000));
+        Assert.True(solo.gameObject.activeSelf);
+    }
 }

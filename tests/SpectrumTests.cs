@@ -33,6 +33,7 @@ public class SpectrumTests : SceneTest
         GameObject band = Make("Band", Prefabs, typeof(LineRenderer));
         band.GetComponent<LineRenderer>().startColor = new Color(1f, 1f, 1f, 0.5f);
         SpectrumVisualizer visualizer = Set(Add<SpectrumVisualizer>("Bands"), "m_VisualBandPrefab", band);
+        visualizer.transform.position = new Vector3(5f, 1f, 0f);
         Set(Add<SpectrumManager>("Spectrum"), "m_SpectrumVisualizer", visualizer);
         // Registered in this order, so the silent source is summed after the tone.
         AudioSource tone = Source("Tone", Tone(750f, 1f));
@@ -42,6 +43,10 @@ public class SpectrumTests : SceneTest
         silence.Play();
         Seconds(3f);
         Assert.Equal(12, visualizer.transform.childCount);
+        // The bands ring this object and face away from it.
+        Transform first = visualizer.transform.GetChild(0);
+        Assert.True(Vector3.Distance(new Vector3(6f, 1f, 0f), first.position) < 1e-4f);
+        Assert.True(Vector3.Distance(new Vector3(1f, 0f, 0f), first.forward) < 1e-4f);
         Assert.True(TallestBand(visualizer) > 1f);
         // Read at the output rate of 48 kHz, 750 Hz is bin 2 of 64 bins of 375 Hz, whatever the clip's rate.
         Assert.Equal(TallestBand(visualizer), Height(visualizer, 2));
