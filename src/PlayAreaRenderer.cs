@@ -180,6 +180,7 @@ public class PlayAreaRenderer : MonoBehaviour
             t = 1.0f;
             mSpeed = 1.0f;
             mGoingToRandom = false;
+            mRandom = mPosition;
             mObject.transform.LookAt(mPosition);
         }
 

@@ -91,11 +91,11 @@ public class SplashScreenManager : MonoBehaviour {
 	// Updates tranparency values based on the progress of this coroutine.
 	IEnumerator UpdateSplashScreen(Material splashScreenMat, Color originalColor) {
 		// Fade in.
-		yield return StartCoroutine(LerpMaterialColorCoroutine(splashScreenMat, new Color(0, 0, 0, 0), originalColor, m_FadeInTime));
+		yield return LerpMaterialColorCoroutine(splashScreenMat, new Color(0, 0, 0, 0), originalColor, m_FadeInTime);
 		// Stay.
 		yield return new WaitForSeconds(m_StayTime);
 		// Fade out.
-		yield return StartCoroutine(LerpMaterialColorCoroutine(splashScreenMat, originalColor, new Color(0, 0, 0, 0), m_FadeOutTime));
+		yield return LerpMaterialColorCoroutine(splashScreenMat, originalColor, new Color(0, 0, 0, 0), m_FadeOutTime);
 		// Pause in between.
 		yield return new WaitForSeconds(m_PauseBetweenSplashTime);
 	}
@@ -108,8 +108,8 @@ public class SplashScreenManager : MonoBehaviour {
 	IEnumerator MainSplashScreenCoroutine() {
 		// Warm up.
 		yield return new WaitForSeconds(m_WarmUpTime);
-		yield return StartCoroutine(UpdateSplashScreen(m_MirerelLogoMat, m_MirerelLogoColor));
-		yield return StartCoroutine(UpdateSplashScreen(m_FenteRixMat, m_FenteRixColor));
+		yield return UpdateSplashScreen(m_MirerelLogoMat, m_MirerelLogoColor);
+		yield return UpdateSplashScreen(m_FenteRixMat, m_FenteRixColor);
 
 		m_OnSplashScreensComplete.Invoke();
 	}

@@ -27,9 +27,11 @@ public class SwarmManager : MonoBehaviour
         if (m_DebugObjects.ContainsKey(t))
         {
             // Re-adding an existing anchor grows its marker, e.g. a scale of 0.1 becomes (0.1 +
-            // 0.01) * 2 = 0.22.
+            // 0.01) * 2 = 0.22; a marker hidden by RemoveAnchor comes back at the prefab's size.
             m_DebugObjects[t].transform.localScale += new Vector3(0.01f, 0.01f, 0.01f);
             m_DebugObjects[t].transform.localScale *= 2;
+            if (!m_ActiveAnchors.Contains(t))
+                m_DebugObjects[t].transform.localScale = m_DebugTransformPrefab.transform.localScale;
             m_DebugObjects[t].transform.position = t.position;
         }
         else
