@@ -1,6 +1,4 @@
 using System;
-using Object = UnityEngine.Object;
-using Queue = System.Collections.Generic.Queue<object>;
 using System.Collections;
 using UnityEngine;
 

@@ -13,7 +13,7 @@ public class InteractableTorusScript : MonoBehaviour {
     float originalDuration;
     [SerializeField]
     private float timeToScaleLerp = 2f;
-    private float dt = 0.016666668f;
+    private float dt = 1f / 60f;
 
     private Vector3 scalePerFrame = new Vector3();
     private Vector3 originalScale = new Vector3();
@@ -37,7 +37,7 @@ public class InteractableTorusScript : MonoBehaviour {
         originalDuration = timeToScaleLerp;
         // Growth per frame assumes 60 fps. Example: scaleValue 3 grows the ring by 30% over
         // timeToScaleLerp seconds.
-        scalePerFrame = (transform.localScale * (1 + ((float)scaleValue * 0.1f)) - transform.localScale) * (dt / timeToScaleLerp);
+        scalePerFrame = (transform.localScale * (1 + scaleValue * 0.1f) - transform.localScale) * (dt / timeToScaleLerp);
         originalScale = transform.localScale;
 
     }

@@ -93,7 +93,7 @@ public class NoteManagerScript : MonoBehaviour {
 		BaseNoteScript bns = null;
 		if (m_MotionGraph.IsPulseNote())
 		{
-			GameObject g = GameObject.Instantiate(pulseNotePrefab) as GameObject;
+			GameObject g = GameObject.Instantiate(pulseNotePrefab);
 
 			// Only node 0 starts active; every other note waits until a parent activates it.
 			if (node.id != 0)
@@ -113,7 +113,7 @@ public class NoteManagerScript : MonoBehaviour {
 		}
 		else if (m_MotionGraph.IsStreakNote())
 		{
-			GameObject g = GameObject.Instantiate(streakNotePrefab) as GameObject;
+			GameObject g = GameObject.Instantiate(streakNotePrefab);
 			int count = m_MotionGraph.points.Count;
 
 			// Disable it so it doesnt autostart playing.

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ShaderEmmisionMod : MonoBehaviour {
 
-    private enum eBeat : int
+    private enum eBeat
     {
         ON,
         OFF,

@@ -9,17 +9,17 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
 		{
 			// Lookup order is the cached instance, then one already in the scene, else a new
 			// GameObject named after the type. Whichever is used survives scene loads.
-			if (Singleton<T>.m_Instance == null)
+			if (m_Instance == null)
 			{
-				Singleton<T>.m_Instance = FindObjectOfType<T>();
+				m_Instance = FindObjectOfType<T>();
 
-				if (Singleton<T>.m_Instance == null)
+				if (m_Instance == null)
 				{
-					Singleton<T>.m_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
+					m_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
 				}
-				DontDestroyOnLoad(Singleton<T>.m_Instance.gameObject);
+				DontDestroyOnLoad(m_Instance.gameObject);
 			}
-			return Singleton<T>.m_Instance;
+			return m_Instance;
 		}
 	}
 }

@@ -24,7 +24,7 @@ public class StreakNodeCreator : MonoBehaviour {
     /// <summary>
     /// Full turn in radians, so Period counts cycles over x from 0 to 1.
     /// </summary>
-    const float TWOPI = 2 * (float)System.Math.PI;
+    const float TWOPI = 2 * Mathf.PI;
     LineRenderer lineRenderer;
     enum GRAPHSHAPE
     {

@@ -371,8 +371,8 @@ public class TrackNode : ScriptableObject
             playSong = true;
         }
         if (childReady == false) { 
-            timer += 0.016666668f;
-            float predictTime = m_beatDuration / (float)(sampleBPM / 60.0f);
+            timer += 1f / 60f;
+            float predictTime = m_beatDuration / (sampleBPM / 60.0f);
             if (timer >= predictTime)
             {
                 Debug.Log(timer);
