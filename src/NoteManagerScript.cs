@@ -134,7 +134,7 @@ public class NoteManagerScript : MonoBehaviour {
 			{
 				Vector3 position = mp.point;
 				// Pushes each point 0.1 units outward from the world origin.
-				Vector3 tempDir = (mp.point - new Vector3(0f,0f,0f));
+				Vector3 tempDir = (mp.point - Vector3.zero);
 				tempDir.Normalize();
 				Vector3 newPos = position + 0.1f * tempDir;
 				points_dir.Add(newPos);
@@ -151,12 +151,12 @@ public class NoteManagerScript : MonoBehaviour {
 		{
             // Clip lists are taken by position: activate, deactivate, interact, complete. With
             // fewer than four lists, none are assigned.
-            if (node.m_vocoloxClips.Count >= 4)
+            if (node.m_vocoloxClips.Count >= (int)TrackNode.NodeAudioType.TYPE_COUNT)
             {
-                bns.VocoloxClipsOnActivate      = node.m_vocoloxClips[0].vList.ToArray();
-                bns.VocoloxClipsOnDeactivate    = node.m_vocoloxClips[1].vList.ToArray();
-                bns.VocoloxClipsOnInteract      = node.m_vocoloxClips[2].vList.ToArray();
-                bns.VocoloxClipsOnComplete      = node.m_vocoloxClips[3].vList.ToArray();
+                bns.VocoloxClipsOnActivate      = node.m_vocoloxClips[(int)TrackNode.NodeAudioType.ACTIVATE].vList.ToArray();
+                bns.VocoloxClipsOnDeactivate    = node.m_vocoloxClips[(int)TrackNode.NodeAudioType.DEACTIVATE].vList.ToArray();
+                bns.VocoloxClipsOnInteract      = node.m_vocoloxClips[(int)TrackNode.NodeAudioType.INTERACT].vList.ToArray();
+                bns.VocoloxClipsOnComplete      = node.m_vocoloxClips[(int)TrackNode.NodeAudioType.COMPLETE].vList.ToArray();
             }
 
 			bns.name = node.name;

@@ -43,7 +43,7 @@ public class SpectrumVisualizer : MonoBehaviour
             spawnedObject.transform.LookAt(transform.position);
             // LookAt points the band at this object, and the half turn makes it face outward
             // instead.
-            spawnedObject.transform.Rotate(new Vector3(0, 1, 0), 180.0f);
+            spawnedObject.transform.Rotate(Vector3.up, 180.0f);
         }
 
         // OPTIMZATION:

@@ -69,10 +69,9 @@ public class SplashScreenManager : MonoBehaviour {
 
 	// Turns all screens off, their transparency to 0.
 	void HideAllScreens() {
-		Color black = new Color(0, 0, 0, 0);
-		m_MirerelLogoMat.color = black;
-		m_FenteRixMat.color = black;
-		m_CreditsMat.color = black;
+		m_MirerelLogoMat.color = Color.clear;
+		m_FenteRixMat.color = Color.clear;
+		m_CreditsMat.color = Color.clear;
 	}
 
 	/// <summary>
@@ -91,11 +90,11 @@ public class SplashScreenManager : MonoBehaviour {
 	// Updates tranparency values based on the progress of this coroutine.
 	IEnumerator UpdateSplashScreen(Material splashScreenMat, Color originalColor) {
 		// Fade in.
-		yield return LerpMaterialColorCoroutine(splashScreenMat, new Color(0, 0, 0, 0), originalColor, m_FadeInTime);
+		yield return LerpMaterialColorCoroutine(splashScreenMat, Color.clear, originalColor, m_FadeInTime);
 		// Stay.
 		yield return new WaitForSeconds(m_StayTime);
 		// Fade out.
-		yield return LerpMaterialColorCoroutine(splashScreenMat, originalColor, new Color(0, 0, 0, 0), m_FadeOutTime);
+		yield return LerpMaterialColorCoroutine(splashScreenMat, originalColor, Color.clear, m_FadeOutTime);
 		// Pause in between.
 		yield return new WaitForSeconds(m_PauseBetweenSplashTime);
 	}
@@ -128,9 +127,9 @@ public class SplashScreenManager : MonoBehaviour {
 		yield return new WaitForSeconds(m_WarmUpTime);
 		// Credits fade in and out over a fixed 3 s and hold for five times m_StayTime, which is 5
 		// s with the defaults.
-		yield return StartCoroutine(LerpMaterialColorCoroutine(m_CreditsMat, new Color(0, 0, 0, 0), m_CreditsColor, 3.0f));
+		yield return StartCoroutine(LerpMaterialColorCoroutine(m_CreditsMat, Color.clear, m_CreditsColor, 3.0f));
 		yield return new WaitForSeconds(m_StayTime * 5.0f);
-		yield return StartCoroutine(LerpMaterialColorCoroutine(m_CreditsMat, m_CreditsColor, new Color(0, 0, 0, 0), 3.0f));
+		yield return StartCoroutine(LerpMaterialColorCoroutine(m_CreditsMat, m_CreditsColor, Color.clear, 3.0f));
 	}
 
 	// Let the coroutine start consistently in Update(), to avoid possible errors from accidentally running

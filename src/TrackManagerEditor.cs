@@ -364,7 +364,7 @@ public class TrackNode : ScriptableObject
             }
             if (m_SourcePlayer)
             {
-                m_SourcePlayer.clip = m_audioClips[3];
+                m_SourcePlayer.clip = m_audioClips[(int)NodeAudioType.COMPLETE];
                 m_SourcePlayer.loop = true;
                 m_SourcePlayer.Play();
             }
