@@ -25,10 +25,9 @@ public class MotionGraphDefinition : ScriptableObject
     /// </summary>
     public bool AddNewPoint(Vector3 p, float frametime, float mindistancetoother)
     {
-        float distance;
         for (int i = 0; i < points.Count; ++i)
         {
-            distance = Vector3.Distance(points[i].point, p);
+            float distance = Vector3.Distance(points[i].point, p);
             Debug.Log(distance);
             if (distance < mindistancetoother)
             {

@@ -114,7 +114,6 @@ public class NoteManagerScript : MonoBehaviour {
 		else if (m_MotionGraph.IsStreakNote())
 		{
 			GameObject g = GameObject.Instantiate(streakNotePrefab);
-			int count = m_MotionGraph.points.Count;
 
 			// Disable it so it doesnt autostart playing.
 			if (node.id != 0)
@@ -132,11 +131,10 @@ public class NoteManagerScript : MonoBehaviour {
 			g.GetComponent<StreakNode>().mgd = m_MotionGraph;
 			foreach (MotionGraphDefinition.MotionPoint mp in m_MotionGraph.points)
 			{
-				Vector3 position = mp.point;
 				// Pushes each point 0.1 units outward from the world origin.
 				Vector3 tempDir = (mp.point - Vector3.zero);
 				tempDir.Normalize();
-				Vector3 newPos = position + 0.1f * tempDir;
+				Vector3 newPos = mp.point + 0.1f * tempDir;
 				points_dir.Add(newPos);
 			}
 

@@ -54,9 +54,6 @@ public class SoloModeManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		Vector3 center = transform.position;
-		Vector3 fwd = transform.forward;
-
 		// reposition keys horizontaly going from left to right alphabetically, keys without audio are set last
 		Array.Sort(m_Keys, delegate(Key lhs, Key rhs)
 		{
@@ -111,7 +108,6 @@ public class SoloModeManager : MonoBehaviour
 	private void AlignKeys()
 	{
 		Vector3 center = transform.position;
-		Vector3 fwd = transform.forward;
 
 		float rotatation = 0f;
 		// move into place

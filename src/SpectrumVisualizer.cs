@@ -102,7 +102,6 @@ public class SpectrumVisualizer : MonoBehaviour
             );
 
             float yScale = child.localScale.y;
-            GameObject go = child.gameObject;
             LineRenderer lr = m_ChildLineRenderers[i];
             // The line runs yScale above and below the child's world position, so its length is
             // twice the eased scale.

@@ -95,12 +95,11 @@ public class StreakNode : MonoBehaviour {
 
         foreach(MotionGraphDefinition.MotionPoint p in mgd.points)
         {
-            Vector3 current = p.point;
             // Direction from the origin; each point is pushed 0.1 outward along it, and a point at
             // the origin stays put because its normal is zero.
             Vector3 normal = p.point - Vector3.zero;
             normal.Normalize();
-            Vector3 normalized_point = current + 0.1f * normal;
+            Vector3 normalized_point = p.point + 0.1f * normal;
             v_trans.Add(normalized_point);
         }
 

@@ -13,8 +13,7 @@ public static partial class SystemListExtensions
 
 	public static void FromJson<T>(this List<T> list, string json)
 	{
-		ListHolder<T> holder = new ListHolder<T>();
-		holder = JsonUtility.FromJson<ListHolder<T>>(json);
+		ListHolder<T> holder = JsonUtility.FromJson<ListHolder<T>>(json);
 		// The target list is replaced only when both it and the parsed list exist; otherwise it is
 		// left as it was.
 		if (list != null && holder.list != null)
