@@ -17,8 +17,8 @@ public class Blinker : MonoBehaviour
 
     private Renderer m_Renderer;
     Color emissionIntensity;
-    float time = 1.0f;
-    float b, bpm;
+    float emissionScale = 1.0f;
+    float angularSpeed, bpm;
     [SerializeField] float min;
     [SerializeField] eBeat beatOffset;
     [SerializeField] float max = 1.0f;
@@ -47,11 +47,11 @@ public class Blinker : MonoBehaviour
         while( t < pulseDuration)
         {
             t += Time.deltaTime;
-            time = Mathf.Lerp(oldScale, newScale, t / pulseDuration);
+            emissionScale = Mathf.Lerp(oldScale, newScale, t / pulseDuration);
             // Realtime GI and the material are both updated so bounced light follows the visible
             // glow.
-            DynamicGI.SetEmissive(m_Renderer, emissionIntensity * time );
-            m_Renderer.material.SetColor("_EmissionColor", emissionIntensity * time);
+            DynamicGI.SetEmissive(m_Renderer, emissionIntensity * emissionScale );
+            m_Renderer.material.SetColor("_EmissionColor", emissionIntensity * emissionScale);
             yield return null;
         }
     }
@@ -93,6 +93,6 @@ public class Blinker : MonoBehaviour
 
     private void Update()
     {
-        b = (bpm/60) * 6;
+        angularSpeed = (bpm/60) * 6;
     }
 }

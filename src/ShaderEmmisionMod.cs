@@ -11,7 +11,7 @@ public class ShaderEmmisionMod : MonoBehaviour {
 
     private Renderer m_Renderer;
     private Color emissionIntensity;
-    private float b;
+    private float angularSpeed;
 
     [SerializeField]
     private float bpm = 120.0f;
@@ -32,7 +32,7 @@ public class ShaderEmmisionMod : MonoBehaviour {
 	void Update () {
         // Six radians per beat; at 120 BPM that is 12 rad/s, giving a cosine period of about 0.52
         // s.
-        b = (bpm / 60.0f) * 6.0f;
+        angularSpeed = (bpm / 60.0f) * 6.0f;
 
         float emissionOffset = 1.0f;
 
@@ -41,13 +41,13 @@ public class ShaderEmmisionMod : MonoBehaviour {
             case eBeat.ON:
                 // Maps the cosine from [-1,1] to [min,max]. OFF and HALF shift the phase by 3 and
                 // 1.5 radians.
-                emissionOffset = ((Mathf.Cos(Time.time * b) + 1.0f) / 2.0f) * (max - min) + min;
+                emissionOffset = ((Mathf.Cos(Time.time * angularSpeed) + 1.0f) / 2.0f) * (max - min) + min;
                 break;
             case eBeat.OFF:
-                emissionOffset = ((Mathf.Cos(Time.time * b + 3.0f) + 1.0f) / 2.0f) * (max - min) + min;
+                emissionOffset = ((Mathf.Cos(Time.time * angularSpeed + 3.0f) + 1.0f) / 2.0f) * (max - min) + min;
                 break;
             case eBeat.HALF:
-                emissionOffset = ((Mathf.Cos(Time.time * b + 1.5f) + 1.0f) / 2.0f) * (max - min) + min;
+                emissionOffset = ((Mathf.Cos(Time.time * angularSpeed + 1.5f) + 1.0f) / 2.0f) * (max - min) + min;
                 break;
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class SoloModeManager : MonoBehaviour
@@ -44,7 +45,7 @@ public class SoloModeManager : MonoBehaviour
 	private PianokeySet[] m_PianoKeySets;
 	private Coroutine m_SoloSetCR;
 
-	private System.Collections.Generic.List<KeyObject> m_KeyObjects = new System.Collections.Generic.List<KeyObject>();
+	private List<KeyObject> m_KeyObjects = new List<KeyObject>();
 
 	void Awake()
 	{
