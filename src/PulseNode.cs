@@ -95,7 +95,7 @@ public class PulseNode : MonoBehaviour
     IEnumerator SpawnCR( )
     {
         float timer = 0.0f;
-        while(timer < (2.0f) )
+        while(timer < 2.0f )
         {
             timer += Time.deltaTime;
             yield return null;
